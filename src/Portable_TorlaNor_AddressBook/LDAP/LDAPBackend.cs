@@ -77,7 +77,7 @@ namespace TorroVio
             DirectoryEntry rootObject = new DirectoryEntry(childPath, admin, password);
 
             DirectorySearcher ouSearch = new DirectorySearcher(rootObject);
-            ouSearch.Filter = "((objectClass=organizationalUnit))";
+            ouSearch.Filter = "(objectClass=organizationalUnit)";
             ouSearch.SearchScope = System.DirectoryServices.SearchScope.OneLevel;
 
             ouSearch.PropertiesToLoad.Add("ou");
@@ -295,7 +295,11 @@ namespace TorroVio
                     return folders as Folder;
                 }
 
-                GetParentFolder(folders, parent);
+                MAPIFolder found = GetParentFolder(folders, parent);
+                if (found != folders)
+                {
+                    return found;
+                }
             }
 
             return folder;
@@ -498,7 +502,7 @@ namespace TorroVio
 
         }
 
-        private static MAPIFolder GetTorlaNorFolder()
+        internal static MAPIFolder GetTorlaNorFolder()
         {
             Application outlookObj = Globals.ThisAddIn.Application;
             MAPIFolder accountFolder = outlookObj.Session.GetDefaultFolder(OlDefaultFolders.olFolderContacts);
@@ -825,7 +829,7 @@ namespace TorroVio
             rootObject.AuthenticationType = AuthenticationTypes.None;
 
             DirectorySearcher searcher = new DirectorySearcher(rootObject);
-            searcher.Filter = "((objectClass=xMNDistList))";
+            searcher.Filter = "(objectClass=xMNDistList)";
             searcher.PropertiesToLoad.Add("cn");
             searcher.PropertiesToLoad.Add("member");
             searcher.PropertiesToLoad.Add("mail");
@@ -1089,7 +1093,7 @@ namespace TorroVio
 
 
             DirectorySearcher searcher = new DirectorySearcher(rootObject);
-            searcher.Filter = "((objectClass=person))";
+            searcher.Filter = "(objectClass=person)";
             searcher.SearchScope = System.DirectoryServices.SearchScope.OneLevel;
             searcher.PropertiesToLoad.Add("cn");
             searcher.PropertiesToLoad.Add("givenname");
@@ -1230,7 +1234,7 @@ namespace TorroVio
 
 
             DirectorySearcher searcher = new DirectorySearcher(rootObject);
-            searcher.Filter = "((objectClass=groupOfNames))";
+            searcher.Filter = "(objectClass=groupOfNames)";
             searcher.SearchScope = System.DirectoryServices.SearchScope.OneLevel;
             searcher.PropertiesToLoad.Add("cn");
             searcher.PropertiesToLoad.Add("member");
@@ -1305,7 +1309,7 @@ namespace TorroVio
             rootObject.AuthenticationType = AuthenticationTypes.None;
 
             DirectorySearcher searcher = new DirectorySearcher(rootObject);
-            searcher.Filter = "((objectClass=person))";
+            searcher.Filter = "(objectClass=person)";
             searcher.PropertiesToLoad.Add("cn");
             searcher.PropertiesToLoad.Add("givenname");
             searcher.PropertiesToLoad.Add("mail");

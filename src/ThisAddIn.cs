@@ -1,0 +1,33 @@
+namespace TorroVio
+{
+    public partial class ThisAddIn
+    {
+        private void ThisAddIn_Startup(object sender, System.EventArgs e)
+        {
+            string ip, port, username, password, domain, baseDN;
+            bool showPAB, showAllDomainData;
+            int ldapCheckingTime;
+            LDAPBackend.LoadUserData(out ip, out port, out username, out password, out domain, out baseDN, out showPAB, out showAllDomainData, out ldapCheckingTime);
+            LDAPBackend.StartSyncTimer(ldapCheckingTime);
+            LDAPBackend.SyncNow();
+        }
+
+        private void ThisAddIn_Shutdown(object sender, System.EventArgs e)
+        {
+        }
+
+        #region VSTO generated code
+
+        /// <summary>
+        /// Required method for Designer support - do not modify
+        /// the contents of this method with the code editor.
+        /// </summary>
+        private void InternalStartup()
+        {
+            this.Startup += new System.EventHandler(ThisAddIn_Startup);
+            this.Shutdown += new System.EventHandler(ThisAddIn_Shutdown);
+        }
+
+        #endregion
+    }
+}
