@@ -95,6 +95,9 @@ namespace System.DirectoryServices.Protocols
         public LdapConnection(LdapDirectoryIdentifier identifier)
         {
             this.identifier = identifier;
+            // Novell's finalizer can throw in Connection.shutdown and end the process; the add-in never
+            // disposes its connection, so it stays open until the process ends.
+            GC.SuppressFinalize(this.connection);
         }
 
         public LdapSessionOptions SessionOptions { get; } = new LdapSessionOptions();
