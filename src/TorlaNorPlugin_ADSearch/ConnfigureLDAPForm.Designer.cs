@@ -147,29 +147,13 @@ namespace TorroVio
             this.dnTextBox.Size = new System.Drawing.Size(222, 20);
             this.dnTextBox.TabIndex = 11;
             // 
-            // label7
-            // 
-            this.label7.AutoSize = true;
-            this.label7.Location = new System.Drawing.Point(12, 226);
-            this.label7.Name = "label7";
-            this.label7.Size = new System.Drawing.Size(120, 13);
-            this.label7.TabIndex = 12;
-            this.label7.Text = "Sync interval (minutes)";
-            // 
-            // intervalTextBox
-            // 
-            this.intervalTextBox.Location = new System.Drawing.Point(150, 223);
-            this.intervalTextBox.Name = "intervalTextBox";
-            this.intervalTextBox.Size = new System.Drawing.Size(222, 20);
-            this.intervalTextBox.TabIndex = 13;
-            // 
             // showPABCheckBox
             // 
             this.showPABCheckBox.AutoSize = true;
             this.showPABCheckBox.Location = new System.Drawing.Point(150, 171);
             this.showPABCheckBox.Name = "showPABCheckBox";
             this.showPABCheckBox.Size = new System.Drawing.Size(222, 17);
-            this.showPABCheckBox.TabIndex = 14;
+            this.showPABCheckBox.TabIndex = 12;
             this.showPABCheckBox.Text = "Show personal address book";
             this.showPABCheckBox.UseVisualStyleBackColor = true;
             // 
@@ -179,9 +163,25 @@ namespace TorroVio
             this.showADDCheckBox.Location = new System.Drawing.Point(150, 197);
             this.showADDCheckBox.Name = "showADDCheckBox";
             this.showADDCheckBox.Size = new System.Drawing.Size(222, 17);
-            this.showADDCheckBox.TabIndex = 15;
+            this.showADDCheckBox.TabIndex = 13;
             this.showADDCheckBox.Text = "Show all domain data";
             this.showADDCheckBox.UseVisualStyleBackColor = true;
+            // 
+            // label7
+            // 
+            this.label7.AutoSize = true;
+            this.label7.Location = new System.Drawing.Point(12, 226);
+            this.label7.Name = "label7";
+            this.label7.Size = new System.Drawing.Size(120, 13);
+            this.label7.TabIndex = 14;
+            this.label7.Text = "Sync interval (minutes)";
+            // 
+            // intervalTextBox
+            // 
+            this.intervalTextBox.Location = new System.Drawing.Point(150, 223);
+            this.intervalTextBox.Name = "intervalTextBox";
+            this.intervalTextBox.Size = new System.Drawing.Size(222, 20);
+            this.intervalTextBox.TabIndex = 15;
             // 
             // messageLabel
             // 
@@ -232,10 +232,10 @@ namespace TorroVio
             this.Controls.Add(this.cancelButton);
             this.Controls.Add(this.saveButton);
             this.Controls.Add(this.messageLabel);
-            this.Controls.Add(this.showADDCheckBox);
-            this.Controls.Add(this.showPABCheckBox);
             this.Controls.Add(this.intervalTextBox);
             this.Controls.Add(this.label7);
+            this.Controls.Add(this.showADDCheckBox);
+            this.Controls.Add(this.showPABCheckBox);
             this.Controls.Add(this.dnTextBox);
             this.Controls.Add(this.label6);
             this.Controls.Add(this.domainTextBox);
@@ -274,10 +274,10 @@ namespace TorroVio
         private System.Windows.Forms.TextBox domainTextBox;
         private System.Windows.Forms.Label label6;
         private System.Windows.Forms.TextBox dnTextBox;
-        private System.Windows.Forms.Label label7;
-        private System.Windows.Forms.TextBox intervalTextBox;
         private System.Windows.Forms.CheckBox showPABCheckBox;
         private System.Windows.Forms.CheckBox showADDCheckBox;
+        private System.Windows.Forms.Label label7;
+        private System.Windows.Forms.TextBox intervalTextBox;
         private System.Windows.Forms.Label messageLabel;
         private System.Windows.Forms.Button saveButton;
         private System.Windows.Forms.Button cancelButton;
