@@ -16,7 +16,6 @@ namespace Microsoft.Office.Interop.Outlook
 
     public enum OlItemType
     {
-        olContactItem = 2,
         olDistributionListItem = 7
     }
 
