@@ -24,13 +24,16 @@ namespace TorroVio.Tests
         }
 
         [Fact]
-        public void LoadUserData_RefusesSettingsOfAnotherSecretOrDamaged()
+        public void LoadUserData_KeepsAnEqualsSignInThePasswordAndRefusesSettingsOfAnotherSecretOrDamaged()
         {
             string ip, port, username, password, domain, baseDN;
             bool showPAB, showAllDomainData;
             int ldapCheckingTime;
             try
             {
+                File.WriteAllText(SettingsFile, Crypto.EncryptStringAES("PASSWORD=alice=secret", "<DECRYPTION_KEY>"));
+                Assert.True(LDAPBackend.LoadUserData(out ip, out port, out username, out password, out domain, out baseDN, out showPAB, out showAllDomainData, out ldapCheckingTime));
+                Assert.Equal("alice=secret", password);
                 File.WriteAllText(SettingsFile, Crypto.EncryptStringAES("IPADDRESS=127.0.0.1", "another secret"));
                 Assert.False(LDAPBackend.LoadUserData(out ip, out port, out username, out password, out domain, out baseDN, out showPAB, out showAllDomainData, out ldapCheckingTime));
                 SaveSettings(false);

@@ -56,10 +56,10 @@ namespace TorroVio.Tests
             get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TorlaNor6OutlookUserData"); }
         }
 
-        public static void SaveSettings(bool showAllDomainData)
+        public static void SaveSettings(bool showAllDomainData, string port = "3890", bool showPAB = true)
         {
-            File.WriteAllText(SettingsFile, Crypto.EncryptStringAES(String.Join(Environment.NewLine, "IPADDRESS=127.0.0.1", "PORT=3890",
-                "USERNAME=alice", "PASSWORD=alice-secret", "DOMAIN=example.com", "DN=" + People, "SHOWPAB=True",
+            File.WriteAllText(SettingsFile, Crypto.EncryptStringAES(String.Join(Environment.NewLine, "IPADDRESS=127.0.0.1", "PORT=" + port,
+                "USERNAME=alice", "PASSWORD=alice-secret", "DOMAIN=example.com", "DN=" + People, "SHOWPAB=" + showPAB,
                 "SHOWADD=" + showAllDomainData, "TIMEINTERVAL=60"), "<DECRYPTION_KEY>"));
         }
 

@@ -24,18 +24,19 @@ namespace TorroVio.Tests
             try
             {
                 Ldap("dn: cn=gina," + People + "\nchangetype: add\nobjectClass: inetOrgPerson\ncn: gina\nsn: Moe\ngivenName: Gina Moe\nmail: gina@example.com\n\n"
+                    + "dn: cn=kim," + People + "\nchangetype: add\nobjectClass: inetOrgPerson\ncn: kim\nsn: Kvam\nmail: kim@example.com\n\n"
                     + "dn: cn=alice," + People + "\nchangetype: modify\nreplace: title\ntitle: Architect\n");
                 Sync();
-                Assert.Equal(new[] { "alice@example.com", "bob@example.com", "dave@friends.net", "gina@example.com" }, Emails(LDAPBackend.MainFolder));
+                Assert.Equal(new[] { "alice@example.com", "bob@example.com", "dave@friends.net", "gina@example.com", "kim@example.com" }, Emails(LDAPBackend.MainFolder));
                 Assert.Equal("Architect", alice.JobTitle);
 
                 Ldap("dn: cn=gina," + People + "\nchangetype: delete\n");
                 Sync();
-                Assert.Equal(new[] { "alice@example.com", "bob@example.com", "dave@friends.net" }, Emails(LDAPBackend.MainFolder));
+                Assert.Equal(new[] { "alice@example.com", "bob@example.com", "dave@friends.net", "kim@example.com" }, Emails(LDAPBackend.MainFolder));
             }
             finally
             {
-                Ldap("dn: cn=alice," + People + "\nchangetype: modify\nreplace: title\ntitle: Engineer\n");
+                Ldap("dn: cn=kim," + People + "\nchangetype: delete\n\ndn: cn=alice," + People + "\nchangetype: modify\nreplace: title\ntitle: Engineer\n");
                 Sync();
             }
         }
@@ -58,17 +59,41 @@ namespace TorroVio.Tests
         }
 
         [Fact]
+        public void People_StayWhenTheDirectoryCannotBeReachedOrAMailHasNoAtSign()
+        {
+            try
+            {
+                SaveSettings(false, "1", false);
+                Sync();
+                Assert.Equal(new[] { "alice@example.com", "bob@example.com", "dave@friends.net" }, Emails(LDAPBackend.MainFolder));
+
+                SaveSettings(false);
+                Ldap("dn: cn=alice," + People + "\nchangetype: modify\nreplace: mail\nmail: alice\n");
+                Sync();
+                Assert.Equal(new[] { "bob@example.com", "dave@friends.net" }, Emails(LDAPBackend.MainFolder));
+            }
+            finally
+            {
+                SaveSettings(false);
+                Ldap("dn: cn=alice," + People + "\nchangetype: modify\nreplace: mail\nmail: alice@example.com\n");
+                Sync();
+            }
+        }
+
+        [Fact]
         public void PersonalAddressBook_BecomesContacts()
         {
             try
             {
-                Ldap("dn: cn=hank@friends.net,ou=addressbook,cn=alice," + People + "\nchangetype: add\nobjectClass: inetOrgPerson\ncn: hank@friends.net\nsn: Holm\ngivenName: Hank Holm\n");
+                Ldap("dn: cn=hank@friends.net,ou=addressbook,cn=alice," + People + "\nchangetype: add\nobjectClass: inetOrgPerson\ncn: hank@friends.net\nsn: Holm\ngivenName: Hank Holm\n\n"
+                    + "dn: cn=ida@friends.net,ou=addressbook,cn=alice," + People + "\nchangetype: add\nobjectClass: inetOrgPerson\ncn: ida@friends.net\nsn: Isaksen\n");
                 Sync();
                 Assert.Equal("Hank Holm", ((ContactItem)Folder(LDAPBackend.MainFolder).Items.Find("[Email1Address]='hank@friends.net'")).FullName);
+                Assert.Contains("ida@friends.net", Emails(LDAPBackend.MainFolder));
             }
             finally
             {
-                Ldap("dn: cn=hank@friends.net,ou=addressbook,cn=alice," + People + "\nchangetype: delete\n");
+                Ldap("dn: cn=hank@friends.net,ou=addressbook,cn=alice," + People + "\nchangetype: delete\n\ndn: cn=ida@friends.net,ou=addressbook,cn=alice," + People + "\nchangetype: delete\n");
                 Sync();
             }
         }
@@ -109,16 +134,19 @@ namespace TorroVio.Tests
             try
             {
                 Ldap("dn: ou=support,ou=example.com,dc=torlanor\nchangetype: add\nobjectClass: organizationalUnit\nou: support\n\n"
-                    + "dn: cn=ivan,ou=support,ou=example.com,dc=torlanor\nchangetype: add\nobjectClass: inetOrgPerson\ncn: ivan\nsn: Ek\ngivenName: Ivan Ek\nmail: ivan@example.com\n");
+                    + "dn: cn=ivan,ou=support,ou=example.com,dc=torlanor\nchangetype: add\nobjectClass: inetOrgPerson\ncn: ivan\nsn: Ek\ngivenName: Ivan Ek\nmail: ivan@example.com\n\n"
+                    + "dn: cn=jon,ou=support,ou=example.com,dc=torlanor\nchangetype: add\nobjectClass: inetOrgPerson\ncn: jon\nsn: Jensen\nmail: jon@example.com\n");
                 Sync();
-                Assert.Equal(new[] { "ivan@example.com" }, Emails(LDAPBackend.MainFolder, "support"));
+                Assert.Equal(new[] { "ivan@example.com", "jon@example.com" }, Emails(LDAPBackend.MainFolder, "support"));
             }
             finally
             {
-                Ldap("dn: cn=ivan,ou=support,ou=example.com,dc=torlanor\nchangetype: delete\n\ndn: ou=support,ou=example.com,dc=torlanor\nchangetype: delete\n");
+                Ldap("dn: cn=ivan,ou=support,ou=example.com,dc=torlanor\nchangetype: delete\n\ndn: cn=jon,ou=support,ou=example.com,dc=torlanor\nchangetype: delete\n\n"
+                    + "dn: ou=support,ou=example.com,dc=torlanor\nchangetype: delete\n");
                 Sync();
             }
             Assert.Null(Folder(LDAPBackend.MainFolder, "support"));
+            Assert.False(LDAPBackend.GetDomainLevelOUs("LDAP://127.0.0.1:1/ou=example.com,dc=torlanor", "", "", "example.com", true));
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.DirectoryServices.Protocols;
@@ -40,6 +41,12 @@ namespace TorroVio
 
         public static string MainFolder = "TorlaNor6";
         public static string LocalFolderExtentionName = "(This computer only)";
+
+        // The directory manager's account, from the add-in's settings file (TorlaNorAddressBook.dll.config)
+        private static string ManagerSetting(string key)
+        {
+            return ConfigurationManager.OpenExeConfiguration(typeof(LDAPBackend).Assembly.Location).AppSettings.Settings[key].Value;
+        }
 
         private static Tuple<string, string> GetDomainLevelOuName(string path, string domain)
         {
@@ -129,7 +136,8 @@ namespace TorroVio
                             foreach (var contact in result)
                             {
                                 string emailAddress = contact["mail"];
-                                string givenname = contact["givenName"];
+                                string givenname = null;
+                                contact.TryGetValue("givenName", out givenname);
                                 string title = null;
                                 contact.TryGetValue("title", out title);
                                 string postalCode = null;
@@ -180,6 +188,7 @@ namespace TorroVio
             }
             catch (System.Exception)
             {
+                return false;
             }
             return true;
         }
@@ -465,12 +474,12 @@ namespace TorroVio
                     return;
                 }
 
-                List<Dictionary<string, string>> result = GetADUsers(string.Format("LDAP://{0}:{1}/ou=people,ou={2},dc=torlanor", ip.Trim(), port, domain), "cn=manager", "<LDAP_MANAGER_PASSWORD>", domain, "", torlaNor6Folder, false, showAllDomainData);
+                List<Dictionary<string, string>> result = GetADUsers(string.Format("LDAP://{0}:{1}/ou=people,ou={2},dc=torlanor", ip.Trim(), port, domain), ManagerSetting("ManagerDN"), ManagerSetting("ManagerPassword"), domain, "", torlaNor6Folder, false, showAllDomainData);
 
                 List<Dictionary<string, string>> listContactsPAB = null;
                 if (showPAB)
                 {
-                    listContactsPAB = GetPersonalAddressbookContacts(ip.Trim(), port.Trim(), "cn=manager", "<LDAP_MANAGER_PASSWORD>", domain,
+                    listContactsPAB = GetPersonalAddressbookContacts(ip.Trim(), port.Trim(), ManagerSetting("ManagerDN"), ManagerSetting("ManagerPassword"), domain,
                                             username);
                 }
                 List<Dictionary<string, string>> listDistList = GetDistList(ip.Trim(), port.Trim(), domain);
@@ -493,7 +502,7 @@ namespace TorroVio
                     PersonalAddressBookAction(showPAB, listContactsPAB, torlaNor6Folder);
                 }
 
-                GetDomainLevelOUs(string.Format("LDAP://{0}:{1}/ou={2},dc=torlanor", ip, port, domain), "cn=manager", "<LDAP_MANAGER_PASSWORD>", domain, true);
+                GetDomainLevelOUs(string.Format("LDAP://{0}:{1}/ou={2},dc=torlanor", ip, port, domain), ManagerSetting("ManagerDN"), ManagerSetting("ManagerPassword"), domain, true);
             }
             catch (System.Exception ex)
             {
@@ -551,7 +560,7 @@ namespace TorroVio
                     contact.TryGetValue("st", out st);
 
                     emailAddress = contact["mail"];
-                    givenname = contact["givenName"];
+                    contact.TryGetValue("givenName", out givenname);
 
                     var someone = IsContactAvailableOrChanged(torlaNor6Folder.Items, emailAddress, givenname, title, postalCode, company,
                             department, telephoneNumber, mobile, co, l, st);
@@ -609,7 +618,7 @@ namespace TorroVio
                     contact.TryGetValue("st", out st);
 
                     emailAddress = contact["cn"];
-                    givenname = contact["givenName"];
+                    contact.TryGetValue("givenName", out givenname);
 
                     var someone = IsContactAvailableOrChanged(torlaNor6Folder.Items, emailAddress, givenname, title, postalCode, company,
                             department, telephoneNumber, mobile, co, l, st);
@@ -693,7 +702,7 @@ namespace TorroVio
 
                 if (!Utility.IsNullOrEmpty(ldapServerResult))
                 {
-                    List<ContactInfo> listOfString = ldapServerResult.Select(p => new ContactInfo(p["mail"], p["givenName"], "")).ToList();
+                    List<ContactInfo> listOfString = ldapServerResult.Select(p => new ContactInfo(p["mail"], p.ContainsKey("givenName") ? p["givenName"] : null, "")).ToList();
                     foreach (var contactInfo in outLookResult)
                     {
                         if (!listOfString.Any(p => contactInfo.IsIt(p)))
@@ -825,7 +834,7 @@ namespace TorroVio
             List<Dictionary<string, string>> dicTitleTitleValue = new List<Dictionary<string, string>>();
 
             string ldapPath = string.Format("LDAP://{0}:{1}", server, port);
-            DirectoryEntry rootObject = new DirectoryEntry(ldapPath, "cn=manager", "<LDAP_MANAGER_PASSWORD>");
+            DirectoryEntry rootObject = new DirectoryEntry(ldapPath, ManagerSetting("ManagerDN"), ManagerSetting("ManagerPassword"));
             rootObject.AuthenticationType = AuthenticationTypes.None;
 
             DirectorySearcher searcher = new DirectorySearcher(rootObject);
@@ -940,7 +949,7 @@ namespace TorroVio
                     }
                     else if (s.StartsWith("PASSWORD="))
                     {
-                        password = s.Split(new char[] { '=' })[1];
+                        password = s.Split(new char[] { '=' }, 2)[1];
                     }
                     else if (s.StartsWith("DOMAIN="))
                     {
@@ -1210,7 +1219,7 @@ namespace TorroVio
                     {
                         if (!isDomainLevelOU && !showAllDomainData)
                         {
-                            if (dicMailMailValue["mail"].Split(new char[] { '@' })[1].ToLower() != domain.ToLower())
+                            if ((dicMailMailValue["mail"].Split(new char[] { '@' }).ElementAtOrDefault(1) ?? "").ToLower() != domain.ToLower())
                             {
                                 continue;
                             }
@@ -1221,7 +1230,7 @@ namespace TorroVio
             }
             catch (System.Exception ex)
             {
-                return listOfFileNames;
+                throw;
             }
 
             return listOfFileNames;
@@ -1305,7 +1314,7 @@ namespace TorroVio
             List<Dictionary<string, string>> dicTitleTitleValue = new List<Dictionary<string, string>>();
 
             string ldapPath = string.Format("LDAP://{0}:{1}/ou=addressbook;cn={2};ou=people;ou={3};dc=torlanor", server, port, username, domain);
-            DirectoryEntry rootObject = new DirectoryEntry(ldapPath, "cn=manager", "<LDAP_MANAGER_PASSWORD>");
+            DirectoryEntry rootObject = new DirectoryEntry(ldapPath, admin, password);
             rootObject.AuthenticationType = AuthenticationTypes.None;
 
             DirectorySearcher searcher = new DirectorySearcher(rootObject);
