@@ -112,20 +112,20 @@ namespace TorroVio
                 List<Tuple<string, string, string, MAPIFolder>> listOfFolders = new List<Tuple<string, string, string, MAPIFolder>>();
                 foreach (SearchResult searchResult in groupSearchResultCollection)
                 {
-                    var someone = GetDomainLevelOuName(searchResult.Path, domain);
-                    if (!string.IsNullOrEmpty(someone.Item1) || someone.Item2.ToLower() != "people")
+                    var ouName = GetDomainLevelOuName(searchResult.Path, domain);
+                    if (!string.IsNullOrEmpty(ouName.Item1) || ouName.Item2.ToLower() != "people")
                     {
                         string folderOwner = searchResult.Properties["ou"][0].ToString();
                         MAPIFolder theFolder = null;
-                        if (string.IsNullOrEmpty(someone.Item1) || someone.Item1.ToLower() == domain.ToLower())
+                        if (string.IsNullOrEmpty(ouName.Item1) || ouName.Item1.ToLower() == domain.ToLower())
                         {
-                            theFolder = GetReferenceToFolder(MainFolder, someone.Item2);
-                            listOfFolders.Add(new Tuple<string, string, string, MAPIFolder>(domain, MainFolder, someone.Item2, theFolder));
+                            theFolder = GetReferenceToFolder(MainFolder, ouName.Item2);
+                            listOfFolders.Add(new Tuple<string, string, string, MAPIFolder>(domain, MainFolder, ouName.Item2, theFolder));
                         }
                         else
                         {
-                            theFolder = GetReferenceToFolder(someone.Item1, someone.Item2);
-                            listOfFolders.Add(new Tuple<string, string, string, MAPIFolder>(domain, someone.Item1, someone.Item2, theFolder));
+                            theFolder = GetReferenceToFolder(ouName.Item1, ouName.Item2);
+                            listOfFolders.Add(new Tuple<string, string, string, MAPIFolder>(domain, ouName.Item1, ouName.Item2, theFolder));
                         }
 
                         var result = GetADUsers(searchResult.Path, admin, password, domain, folderOwner, theFolder, true, false);
@@ -157,11 +157,11 @@ namespace TorroVio
                                 string st = null;
                                 contact.TryGetValue("st", out st);
 
-                                var somecontact = IsContactAvailableOrChanged(theFolder.Items, emailAddress, givenname, title, postalCode, company,
+                                var availableOrChanged = IsContactAvailableOrChanged(theFolder.Items, emailAddress, givenname, title, postalCode, company,
                                 department, telephoneNumber, mobile, co, l, st);
-                                if (!somecontact.Item1 || somecontact.Item2)
+                                if (!availableOrChanged.Item1 || availableOrChanged.Item2)
                                 {
-                                    if (somecontact.Item1 && somecontact.Item2)//updates contect
+                                    if (availableOrChanged.Item1 && availableOrChanged.Item2)//updates contect
                                     {
                                         UpdateContact(theFolder.Items, emailAddress, givenname, title, postalCode, company,
                                 department, telephoneNumber, mobile, co, l, st);
@@ -354,7 +354,7 @@ namespace TorroVio
 
         private static List<Tuple<string, string, MAPIFolder>> GetAllSubFolders(string parent)
         {
-            List<Tuple<string, string, MAPIFolder>> listOfString = new List<Tuple<string, string, MAPIFolder>>();
+            List<Tuple<string, string, MAPIFolder>> listOfFolders = new List<Tuple<string, string, MAPIFolder>>();
             MAPIFolder group = FindMapiFolder(parent);
             if (group == null)
             {
@@ -364,10 +364,10 @@ namespace TorroVio
             foreach (MAPIFolder folders in group.Folders)
             {
                 string name = folders.Name;
-                listOfString.Add(new Tuple<string, string, MAPIFolder>(name, folders.FolderPath, folders));
+                listOfFolders.Add(new Tuple<string, string, MAPIFolder>(name, folders.FolderPath, folders));
             }
 
-            return listOfString;
+            return listOfFolders;
         }
 
         //This is the method to run when the timer is raised. 
@@ -562,11 +562,11 @@ namespace TorroVio
                     emailAddress = contact["mail"];
                     contact.TryGetValue("givenName", out givenname);
 
-                    var someone = IsContactAvailableOrChanged(torlaNor6Folder.Items, emailAddress, givenname, title, postalCode, company,
+                    var availableOrChanged = IsContactAvailableOrChanged(torlaNor6Folder.Items, emailAddress, givenname, title, postalCode, company,
                             department, telephoneNumber, mobile, co, l, st);
-                    if (!someone.Item1 || someone.Item2)
+                    if (!availableOrChanged.Item1 || availableOrChanged.Item2)
                     {
-                        if (someone.Item1 && someone.Item2)//updates contect
+                        if (availableOrChanged.Item1 && availableOrChanged.Item2)//updates contect
                         {
                             UpdateContact(torlaNor6Folder.Items, emailAddress, givenname, title, postalCode, company,
                             department, telephoneNumber, mobile, co, l, st);
@@ -588,13 +588,13 @@ namespace TorroVio
             }
         }
 
-        private static void PersonalAddressBookAction(bool showPAB, List<Dictionary<string, string>> result2, MAPIFolder torlaNor6Folder)
+        private static void PersonalAddressBookAction(bool showPAB, List<Dictionary<string, string>> listContactsPAB, MAPIFolder torlaNor6Folder)
         {
             if (showPAB)
             {
 
 
-                foreach (var contact in result2)
+                foreach (var contact in listContactsPAB)
                 {
                     String emailAddress;
                     String givenname;
@@ -620,11 +620,11 @@ namespace TorroVio
                     emailAddress = contact["cn"];
                     contact.TryGetValue("givenName", out givenname);
 
-                    var someone = IsContactAvailableOrChanged(torlaNor6Folder.Items, emailAddress, givenname, title, postalCode, company,
+                    var availableOrChanged = IsContactAvailableOrChanged(torlaNor6Folder.Items, emailAddress, givenname, title, postalCode, company,
                             department, telephoneNumber, mobile, co, l, st);
-                    if (!someone.Item1 || someone.Item2)
+                    if (!availableOrChanged.Item1 || availableOrChanged.Item2)
                     {
-                        if (someone.Item1 && someone.Item2)//updates contect
+                        if (availableOrChanged.Item1 && availableOrChanged.Item2)//updates contect
                         {
                             UpdateContact(torlaNor6Folder.Items, emailAddress, givenname, title, postalCode, company,
                             department, telephoneNumber, mobile, co, l, st);
@@ -642,11 +642,11 @@ namespace TorroVio
             }
         }
 
-        private static void DistributionListAction(Application outlookObj, List<Dictionary<string, string>> result3, MAPIFolder torlaNor6Folder)
+        private static void DistributionListAction(Application outlookObj, List<Dictionary<string, string>> listDistList, MAPIFolder torlaNor6Folder)
         {
             try
             {
-                foreach (Dictionary<string, string> dic in result3)
+                foreach (Dictionary<string, string> dic in listDistList)
                 {
                     try
                     {
@@ -702,10 +702,10 @@ namespace TorroVio
 
                 if (!Utility.IsNullOrEmpty(ldapServerResult))
                 {
-                    List<ContactInfo> listOfString = ldapServerResult.Select(p => new ContactInfo(p["mail"], p.ContainsKey("givenName") ? p["givenName"] : null, "")).ToList();
+                    List<ContactInfo> ldapContacts = ldapServerResult.Select(p => new ContactInfo(p["mail"], p.ContainsKey("givenName") ? p["givenName"] : null, "")).ToList();
                     foreach (var contactInfo in outLookResult)
                     {
-                        if (!listOfString.Any(p => contactInfo.IsIt(p)))
+                        if (!ldapContacts.Any(p => contactInfo.IsIt(p)))
                         {
                             DeleteContact(contactInfo, mapiFolder);
                         }
@@ -831,7 +831,7 @@ namespace TorroVio
 
         public static List<Dictionary<string, string>> GetDistList(string server, string port, string domain)
         {
-            List<Dictionary<string, string>> dicTitleTitleValue = new List<Dictionary<string, string>>();
+            List<Dictionary<string, string>> listOfDistLists = new List<Dictionary<string, string>>();
 
             string ldapPath = string.Format("LDAP://{0}:{1}", server, port);
             DirectoryEntry rootObject = new DirectoryEntry(ldapPath, ManagerSetting("ManagerDN"), ManagerSetting("ManagerPassword"));
@@ -857,7 +857,7 @@ namespace TorroVio
                 {
                     string value = string.Empty;
                     {
-                        Dictionary<string, string> title = new Dictionary<string, string>();
+                        Dictionary<string, string> distList = new Dictionary<string, string>();
 
                         foreach (var property in searchResult.Properties.PropertyNames)
                         {
@@ -866,7 +866,7 @@ namespace TorroVio
                             {
                                 pValue = searchResult.Properties[property.ToString()][0].ToString();
                                 value = pValue;
-                                title.Add("cn", pValue);
+                                distList.Add("cn", pValue);
                             }
                             if (property.ToString() == "member")
                             {
@@ -891,22 +891,22 @@ namespace TorroVio
                                         pValue = value;
                                     }
                                 }
-                                title.Add("member", pValue);
+                                distList.Add("member", pValue);
                             }
                             if (property.ToString() == "mail")
                             {
                                 pValue = searchResult.Properties[property.ToString()][0].ToString();
-                                title.Add("mail", pValue);
+                                distList.Add("mail", pValue);
                             }
                         }
-                        dicTitleTitleValue.Add(title);
+                        listOfDistLists.Add(distList);
                     }
                 }
             }
             catch (System.Exception ex)
             {
             }
-            return dicTitleTitleValue;
+            return listOfDistLists;
         }
 
         public static bool LoadUserData(out string ip, out string port, out string username, out string password, out string domain, out string baseDN, out bool showPAB, out bool showAllDomainData, out int ldapCheckingTime)
@@ -1097,7 +1097,7 @@ namespace TorroVio
         public static List<Dictionary<string, string>> GetADUsers(string server, string admin, string password, string domain, string addressbookName, MAPIFolder currentFolder, bool isDomainLevelOU, bool showAllDomainData)
         {
             CheckForDistributionList(server, admin, password, domain, addressbookName, currentFolder, isDomainLevelOU);
-            List<Dictionary<string, string>> listOfFileNames = new List<Dictionary<string, string>>();
+            List<Dictionary<string, string>> listOfUsers = new List<Dictionary<string, string>>();
             DirectoryEntry rootObject = new DirectoryEntry(server, admin, password);
 
 
@@ -1142,89 +1142,89 @@ namespace TorroVio
 
 
                     string value = string.Empty;
-                    Dictionary<string, string> dicMailMailValue = new Dictionary<string, string>();
+                    Dictionary<string, string> user = new Dictionary<string, string>();
                     foreach (var property in searchResult.Properties.PropertyNames)
                     {
                         if (property.ToString() == "mail")
                         {
                             value = searchResult.Properties[property.ToString()][0].ToString();
-                            dicMailMailValue.Add("mail", value);
+                            user.Add("mail", value);
                         }
                         if (property.ToString() == "cn")
                         {
                             value = searchResult.Properties[property.ToString()][0].ToString();
-                            dicMailMailValue.Add("cn", value);
+                            user.Add("cn", value);
                         }
 
                         if (property.ToString() == "givenname")
                         {
                             value = searchResult.Properties[property.ToString()][0].ToString();
-                            dicMailMailValue.Add("givenName", value);
+                            user.Add("givenName", value);
                         }
                         if (property.ToString() == "co")
                         {
                             value = searchResult.Properties[property.ToString()][0].ToString();
-                            dicMailMailValue.Add("co", value);
+                            user.Add("co", value);
                         }
                         if (property.ToString() == "title")
                         {
                             value = searchResult.Properties[property.ToString()][0].ToString();
-                            dicMailMailValue.Add("title", value);
+                            user.Add("title", value);
                         }
 
                         if (property.ToString().ToLower() == "postalCode".ToLower())
                         {
                             value = searchResult.Properties[property.ToString()][0].ToString();
-                            dicMailMailValue.Add("postalCode", value);
+                            user.Add("postalCode", value);
                         }
 
                         if (property.ToString().ToLower() == "company".ToLower())
                         {
                             value = searchResult.Properties[property.ToString()][0].ToString();
-                            dicMailMailValue.Add("company", value);
+                            user.Add("company", value);
                         }
 
                         if (property.ToString().ToLower() == "department".ToLower())
                         {
                             value = searchResult.Properties[property.ToString()][0].ToString();
-                            dicMailMailValue.Add("department", value);
+                            user.Add("department", value);
                         }
 
                         if (property.ToString().ToLower() == "telephoneNumber".ToLower())
                         {
                             value = searchResult.Properties[property.ToString()][0].ToString();
-                            dicMailMailValue.Add("telephoneNumber", value);
+                            user.Add("telephoneNumber", value);
                         }
 
                         if (property.ToString().ToLower() == "mobile".ToLower())
                         {
                             value = searchResult.Properties[property.ToString()][0].ToString();
-                            dicMailMailValue.Add("mobile", value);
+                            user.Add("mobile", value);
                         }
 
                         if (property.ToString().ToLower() == "l")
                         {
                             value = searchResult.Properties[property.ToString()][0].ToString();
-                            dicMailMailValue.Add("l", value);
+                            user.Add("l", value);
                         }
 
                         if (property.ToString().ToLower() == "st")
                         {
                             value = searchResult.Properties[property.ToString()][0].ToString();
-                            dicMailMailValue.Add("st", value);
+                            user.Add("st", value);
                         }
                     }
 
-                    if (dicMailMailValue.Count != 0 && dicMailMailValue.ContainsKey("mail"))
+                    if (user.Count != 0 && user.ContainsKey("mail"))
                     {
                         if (!isDomainLevelOU && !showAllDomainData)
                         {
-                            if ((dicMailMailValue["mail"].Split(new char[] { '@' }).ElementAtOrDefault(1) ?? "").ToLower() != domain.ToLower())
+                            if ((user["mail"].Split(new char[] { '@' }).ElementAtOrDefault(1) ?? "").ToLower() != domain.ToLower())
                             {
                                 continue;
                             }
                         }
-                        listOfFileNames.Add(dicMailMailValue);
+                        listOfUsers.Add(user);
                     }
                 }
             }
@@ -1233,7 +1233,7 @@ namespace TorroVio
                 throw;
             }
 
-            return listOfFileNames;
+            return listOfUsers;
         }
 
         private static void CheckForDistributionList(string server, string admin, string password, string domain,
@@ -1311,7 +1311,7 @@ namespace TorroVio
         public static List<Dictionary<string, string>> GetPersonalAddressbookContacts(string server, string port, string admin,
            string password, string domain, string username)
         {
-            List<Dictionary<string, string>> dicTitleTitleValue = new List<Dictionary<string, string>>();
+            List<Dictionary<string, string>> listOfContacts = new List<Dictionary<string, string>>();
 
             string ldapPath = string.Format("LDAP://{0}:{1}/ou=addressbook;cn={2};ou=people;ou={3};dc=torlanor", server, port, username, domain);
             DirectoryEntry rootObject = new DirectoryEntry(ldapPath, admin, password);
@@ -1345,86 +1345,86 @@ namespace TorroVio
                 {
                     string value = string.Empty;
                     {
-                        Dictionary<string, string> title = new Dictionary<string, string>();
+                        Dictionary<string, string> contact = new Dictionary<string, string>();
 
                         foreach (var property in searchResult.Properties.PropertyNames)
                         {
                             if (property.ToString() == "cn")
                             {
                                 value = searchResult.Properties[property.ToString()][0].ToString();
-                                title.Add("cn", value);
+                                contact.Add("cn", value);
                             }
                             if (property.ToString() == "mail")
                             {
                                 value = searchResult.Properties[property.ToString()][0].ToString();
-                                title.Add("mail", value);
+                                contact.Add("mail", value);
                             }
                             if (property.ToString() == "givenname")
                             {
                                 value = searchResult.Properties[property.ToString()][0].ToString();
-                                title.Add("givenName", value);
+                                contact.Add("givenName", value);
                             }
                             if (property.ToString() == "co")
                             {
                                 value = searchResult.Properties[property.ToString()][0].ToString();
-                                title.Add("co", value);
+                                contact.Add("co", value);
                             }
                             if (property.ToString() == "title")
                             {
                                 value = searchResult.Properties[property.ToString()][0].ToString();
-                                title.Add("title", value);
+                                contact.Add("title", value);
                             }
 
                             if (property.ToString().ToLower() == "postalCode".ToLower())
                             {
                                 value = searchResult.Properties[property.ToString()][0].ToString();
-                                title.Add("postalCode", value);
+                                contact.Add("postalCode", value);
                             }
 
                             if (property.ToString().ToLower() == "company".ToLower())
                             {
                                 value = searchResult.Properties[property.ToString()][0].ToString();
-                                title.Add("company", value);
+                                contact.Add("company", value);
                             }
 
                             if (property.ToString().ToLower() == "department".ToLower())
                             {
                                 value = searchResult.Properties[property.ToString()][0].ToString();
-                                title.Add("department", value);
+                                contact.Add("department", value);
                             }
 
                             if (property.ToString().ToLower() == "telephoneNumber".ToLower())
                             {
                                 value = searchResult.Properties[property.ToString()][0].ToString();
-                                title.Add("telephoneNumber", value);
+                                contact.Add("telephoneNumber", value);
                             }
 
                             if (property.ToString().ToLower() == "mobile".ToLower())
                             {
                                 value = searchResult.Properties[property.ToString()][0].ToString();
-                                title.Add("mobile", value);
+                                contact.Add("mobile", value);
                             }
 
                             if (property.ToString().ToLower() == "l")
                             {
                                 value = searchResult.Properties[property.ToString()][0].ToString();
-                                title.Add("l", value);
+                                contact.Add("l", value);
                             }
 
                             if (property.ToString().ToLower() == "st")
                             {
                                 value = searchResult.Properties[property.ToString()][0].ToString();
-                                title.Add("st", value);
+                                contact.Add("st", value);
                             }
                         }
-                        dicTitleTitleValue.Add(title);
+                        listOfContacts.Add(contact);
                     }
                 }
             }
             catch (System.Exception ex)
             {
             }
-            return dicTitleTitleValue;
+            return listOfContacts;
         }
 
         public static bool IsADAuthenticated(string adPath, string email, string pwd)
