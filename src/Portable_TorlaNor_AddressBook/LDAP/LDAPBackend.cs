@@ -207,8 +207,7 @@ namespace TorroVio
 
         private static void UpdateContact(Items items, string email, string givenName, string title, string postalCode, string company, string department, string telephoneNumber, string mobile, string co, string l, string st)
         {
-            ContactItem contactItem = null;
-            contactItem = items.Find(string.Format("[Email1Address]='{0}'", CorrectString(email))) as ContactItem;
+            ContactItem contactItem = items.Find(string.Format("[Email1Address]='{0}'", CorrectString(email))) as ContactItem;
             SaveContact(email, givenName, title, postalCode, company, department, telephoneNumber, mobile, co, l, st, contactItem);
         }
 
@@ -281,16 +280,13 @@ namespace TorroVio
 
         private static MAPIFolder FindMapiFolder(string folderName)
         {
-            MAPIFolder foundFolder = null;
             Application outlookObj = new Application();
 
 
             NameSpace mapiNamespace = outlookObj.Session;
             MAPIFolder groupFolder = mapiNamespace.GetDefaultFolder(OlDefaultFolders.olFolderContacts);
 
-            foundFolder = GetParentFolder(groupFolder, folderName);
-
-            return foundFolder;
+            return GetParentFolder(groupFolder, folderName);
         }
 
         private static MAPIFolder GetParentFolder(MAPIFolder folder, string parent)
@@ -301,7 +297,7 @@ namespace TorroVio
 
                 if (name == parent)
                 {
-                    return folders as Folder;
+                    return folders;
                 }
 
                 MAPIFolder found = GetParentFolder(folders, parent);
@@ -331,15 +327,14 @@ namespace TorroVio
                 if (name == child)
                 {
                     folderFound = true;
-                    foundUnderChild = folders as Folder;
+                    foundUnderChild = folders;
                     break;
                 }
             }
 
             if (!folderFound)
             {
-                foundUnderChild =
-                    group.Folders.Add(child, OlDefaultFolders.olFolderContacts) as Folder;
+                foundUnderChild = group.Folders.Add(child, OlDefaultFolders.olFolderContacts);
             }
 
             if (foundUnderChild != null)
@@ -378,12 +373,7 @@ namespace TorroVio
 
         internal static void SyncNow()
         {
-            ThreadStart ad =
-    () =>
-    {
-        SyncNowThread();
-    };
-            Thread trd = new Thread(ad);
+            Thread trd = new Thread(SyncNowThread);
             trd.Start();
 
         }
@@ -483,24 +473,22 @@ namespace TorroVio
                                             username);
                 }
                 List<Dictionary<string, string>> listDistList = GetDistList(ip.Trim(), port.Trim(), domain);
+                if (result.Count == 0 && listDistList.Count == 0)
                 {
-                    if (result.Count == 0 && listDistList.Count == 0)
+                    if (showPAB && listContactsPAB.Count == 0)
                     {
-                        if (showPAB && listContactsPAB.Count == 0)
-                        {
-                            return;
-                        }
+                        return;
                     }
-                    if (!torlaNor6Folder.ShowAsOutlookAB)
-                    {
-                        torlaNor6Folder.ShowAsOutlookAB = true;
-                    }
-                    CheckDeletedContacts(result, torlaNor6Folder);
-
-                    LdapUserAction(result, torlaNor6Folder);
-
-                    PersonalAddressBookAction(showPAB, listContactsPAB, torlaNor6Folder);
                 }
+                if (!torlaNor6Folder.ShowAsOutlookAB)
+                {
+                    torlaNor6Folder.ShowAsOutlookAB = true;
+                }
+                CheckDeletedContacts(result, torlaNor6Folder);
+
+                LdapUserAction(result, torlaNor6Folder);
+
+                PersonalAddressBookAction(showPAB, listContactsPAB, torlaNor6Folder);
 
                 GetDomainLevelOUs(string.Format("LDAP://{0}:{1}/ou={2},dc=torlanor", ip, port, domain), ManagerSetting("ManagerDN"), ManagerSetting("ManagerPassword"), domain, true);
             }
@@ -768,21 +756,19 @@ namespace TorroVio
                     filter = string.Format("[LastName]='{0}' AND [FirstName]='{1}' AND [Email1Address]='{2}'", CorrectString(lastName), CorrectString(firstName), CorrectString(email1Address));
                 }
                 Microsoft.Office.Interop.Outlook.ContactItem oContact = oContactsFolder.Items.Find(filter) as Microsoft.Office.Interop.Outlook.ContactItem;
+                if (oContact == null && itIsSharedAddressBook == false)
                 {
+                    filter = string.Format("[LastName]='{0}' AND [Email1Address]='{1}'", CorrectString(lastName), CorrectString(email1Address));
+                    oContact = oContactsFolder.Items.Find(filter) as Microsoft.Office.Interop.Outlook.ContactItem;
                     if (oContact == null && itIsSharedAddressBook == false)
                     {
-                        filter = string.Format("[LastName]='{0}' AND [Email1Address]='{1}'", CorrectString(lastName), CorrectString(email1Address));
+                        filter = string.Format("[Email1Address]='{0}'", CorrectString(email1Address));
                         oContact = oContactsFolder.Items.Find(filter) as Microsoft.Office.Interop.Outlook.ContactItem;
-                        if (oContact == null && itIsSharedAddressBook == false)
-                        {
-                            filter = string.Format("[Email1Address]='{0}'", CorrectString(email1Address));
-                            oContact = oContactsFolder.Items.Find(filter) as Microsoft.Office.Interop.Outlook.ContactItem;
-                        }
                     }
-                    if (oContact != null)
-                    {
-                        oContact.Delete();
-                    }
+                }
+                if (oContact != null)
+                {
+                    oContact.Delete();
                 }
             }
             catch (System.Exception ex)
@@ -856,51 +842,49 @@ namespace TorroVio
                 foreach (SearchResult searchResult in groupSearchResultCollection)
                 {
                     string value = string.Empty;
+                    Dictionary<string, string> distList = new Dictionary<string, string>();
+
+                    foreach (var property in searchResult.Properties.PropertyNames)
                     {
-                        Dictionary<string, string> distList = new Dictionary<string, string>();
-
-                        foreach (var property in searchResult.Properties.PropertyNames)
+                        string pValue = string.Empty;
+                        if (property.ToString() == "cn")
                         {
-                            string pValue = string.Empty;
-                            if (property.ToString() == "cn")
-                            {
-                                pValue = searchResult.Properties[property.ToString()][0].ToString();
-                                value = pValue;
-                                distList.Add("cn", pValue);
-                            }
-                            if (property.ToString() == "member")
-                            {
-                                pValue = string.Empty;
-                                foreach (var v in searchResult.Properties[property.ToString()])
-                                {
-                                    try
-                                    {
-                                        var cn = v.ToString().Split(new char[] { ',' })[0].Split(new char[] { '=' })[1];
-                                        pValue = pValue + cn + "@" + domain + "|";
-                                    }
-                                    catch (System.Exception ex)
-                                    {
-
-                                    }
-                                }
-                                pValue = pValue.TrimEnd(new char[] { '|' });
-                                if (string.IsNullOrWhiteSpace(pValue))
-                                {
-                                    if (value.StartsWith("everyone@"))
-                                    {
-                                        pValue = value;
-                                    }
-                                }
-                                distList.Add("member", pValue);
-                            }
-                            if (property.ToString() == "mail")
-                            {
-                                pValue = searchResult.Properties[property.ToString()][0].ToString();
-                                distList.Add("mail", pValue);
-                            }
+                            pValue = searchResult.Properties[property.ToString()][0].ToString();
+                            value = pValue;
+                            distList.Add("cn", pValue);
                         }
-                        listOfDistLists.Add(distList);
+                        if (property.ToString() == "member")
+                        {
+                            pValue = string.Empty;
+                            foreach (var v in searchResult.Properties[property.ToString()])
+                            {
+                                try
+                                {
+                                    var cn = v.ToString().Split(new char[] { ',' })[0].Split(new char[] { '=' })[1];
+                                    pValue = pValue + cn + "@" + domain + "|";
+                                }
+                                catch (System.Exception ex)
+                                {
+
+                                }
+                            }
+                            pValue = pValue.TrimEnd(new char[] { '|' });
+                            if (string.IsNullOrWhiteSpace(pValue))
+                            {
+                                if (value.StartsWith("everyone@"))
+                                {
+                                    pValue = value;
+                                }
+                            }
+                            distList.Add("member", pValue);
+                        }
+                        if (property.ToString() == "mail")
+                        {
+                            pValue = searchResult.Properties[property.ToString()][0].ToString();
+                            distList.Add("mail", pValue);
+                        }
                     }
+                    listOfDistLists.Add(distList);
                 }
             }
             catch (System.Exception ex)
@@ -1016,7 +1000,6 @@ namespace TorroVio
 
         private static bool IsContactChanged(ContactItem contact, string givenName, string title, string postalCode, string company, string department, string telephoneNumber, string mobile, string co, string l, string st)
         {
-            bool contactChanged = false;
             if (givenName != null)
             {
                 var val = contact.FullName;
@@ -1091,7 +1074,7 @@ namespace TorroVio
                     return true;
                 }
             }
-            return contactChanged;
+            return false;
         }
 
         public static List<Dictionary<string, string>> GetADUsers(string server, string admin, string password, string domain, string addressbookName, MAPIFolder currentFolder, bool isDomainLevelOU, bool showAllDomainData)
@@ -1344,81 +1327,79 @@ namespace TorroVio
                 foreach (SearchResult searchResult in groupSearchResultCollection)
                 {
                     string value = string.Empty;
+                    Dictionary<string, string> contact = new Dictionary<string, string>();
+
+                    foreach (var property in searchResult.Properties.PropertyNames)
                     {
-                        Dictionary<string, string> contact = new Dictionary<string, string>();
-
-                        foreach (var property in searchResult.Properties.PropertyNames)
+                        if (property.ToString() == "cn")
                         {
-                            if (property.ToString() == "cn")
-                            {
-                                value = searchResult.Properties[property.ToString()][0].ToString();
-                                contact.Add("cn", value);
-                            }
-                            if (property.ToString() == "mail")
-                            {
-                                value = searchResult.Properties[property.ToString()][0].ToString();
-                                contact.Add("mail", value);
-                            }
-                            if (property.ToString() == "givenname")
-                            {
-                                value = searchResult.Properties[property.ToString()][0].ToString();
-                                contact.Add("givenName", value);
-                            }
-                            if (property.ToString() == "co")
-                            {
-                                value = searchResult.Properties[property.ToString()][0].ToString();
-                                contact.Add("co", value);
-                            }
-                            if (property.ToString() == "title")
-                            {
-                                value = searchResult.Properties[property.ToString()][0].ToString();
-                                contact.Add("title", value);
-                            }
-
-                            if (property.ToString().ToLower() == "postalCode".ToLower())
-                            {
-                                value = searchResult.Properties[property.ToString()][0].ToString();
-                                contact.Add("postalCode", value);
-                            }
-
-                            if (property.ToString().ToLower() == "company".ToLower())
-                            {
-                                value = searchResult.Properties[property.ToString()][0].ToString();
-                                contact.Add("company", value);
-                            }
-
-                            if (property.ToString().ToLower() == "department".ToLower())
-                            {
-                                value = searchResult.Properties[property.ToString()][0].ToString();
-                                contact.Add("department", value);
-                            }
-
-                            if (property.ToString().ToLower() == "telephoneNumber".ToLower())
-                            {
-                                value = searchResult.Properties[property.ToString()][0].ToString();
-                                contact.Add("telephoneNumber", value);
-                            }
-
-                            if (property.ToString().ToLower() == "mobile".ToLower())
-                            {
-                                value = searchResult.Properties[property.ToString()][0].ToString();
-                                contact.Add("mobile", value);
-                            }
-
-                            if (property.ToString().ToLower() == "l")
-                            {
-                                value = searchResult.Properties[property.ToString()][0].ToString();
-                                contact.Add("l", value);
-                            }
-
-                            if (property.ToString().ToLower() == "st")
-                            {
-                                value = searchResult.Properties[property.ToString()][0].ToString();
-                                contact.Add("st", value);
-                            }
+                            value = searchResult.Properties[property.ToString()][0].ToString();
+                            contact.Add("cn", value);
                         }
-                        listOfContacts.Add(contact);
+                        if (property.ToString() == "mail")
+                        {
+                            value = searchResult.Properties[property.ToString()][0].ToString();
+                            contact.Add("mail", value);
+                        }
+                        if (property.ToString() == "givenname")
+                        {
+                            value = searchResult.Properties[property.ToString()][0].ToString();
+                            contact.Add("givenName", value);
+                        }
+                        if (property.ToString() == "co")
+                        {
+                            value = searchResult.Properties[property.ToString()][0].ToString();
+                            contact.Add("co", value);
+                        }
+                        if (property.ToString() == "title")
+                        {
+                            value = searchResult.Properties[property.ToString()][0].ToString();
+                            contact.Add("title", value);
+                        }
+
+                        if (property.ToString().ToLower() == "postalCode".ToLower())
+                        {
+                            value = searchResult.Properties[property.ToString()][0].ToString();
+                            contact.Add("postalCode", value);
+                        }
+
+                        if (property.ToString().ToLower() == "company".ToLower())
+                        {
+                            value = searchResult.Properties[property.ToString()][0].ToString();
+                            contact.Add("company", value);
+                        }
+
+                        if (property.ToString().ToLower() == "department".ToLower())
+                        {
+                            value = searchResult.Properties[property.ToString()][0].ToString();
+                            contact.Add("department", value);
+                        }
+
+                        if (property.ToString().ToLower() == "telephoneNumber".ToLower())
+                        {
+                            value = searchResult.Properties[property.ToString()][0].ToString();
+                            contact.Add("telephoneNumber", value);
+                        }
+
+                        if (property.ToString().ToLower() == "mobile".ToLower())
+                        {
+                            value = searchResult.Properties[property.ToString()][0].ToString();
+                            contact.Add("mobile", value);
+                        }
+
+                        if (property.ToString().ToLower() == "l")
+                        {
+                            value = searchResult.Properties[property.ToString()][0].ToString();
+                            contact.Add("l", value);
+                        }
+
+                        if (property.ToString().ToLower() == "st")
+                        {
+                            value = searchResult.Properties[property.ToString()][0].ToString();
+                            contact.Add("st", value);
+                        }
                     }
+                    listOfContacts.Add(contact);
                 }
             }
             catch (System.Exception ex)
