@@ -58,22 +58,22 @@ namespace TorroVio
 
             var arr = str.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList();
 
-            string domainOU = null;
-            string domainName = null;
+            string parentOU = null;
+            string ouName = null;
 
             if (arr.Count >= 2)
             {
                 if (arr[1].Replace("ou=", "").ToLower() == domain.ToLower())
                 {
-                    domainOU = null;
-                    domainName = arr[0].Replace("ou=", "");
+                    parentOU = null;
+                    ouName = arr[0].Replace("ou=", "");
                 }
                 else
                 {
-                    domainOU = arr[1].Replace("ou=", "");
-                    domainName = arr[0].Replace("ou=", "");
+                    parentOU = arr[1].Replace("ou=", "");
+                    ouName = arr[0].Replace("ou=", "");
                 }
-                result = new Tuple<string, string>(domainOU, domainName);
+                result = new Tuple<string, string>(parentOU, ouName);
             }
 
             return result;
@@ -112,20 +112,20 @@ namespace TorroVio
                 List<Tuple<string, string, string, MAPIFolder>> listOfFolders = new List<Tuple<string, string, string, MAPIFolder>>();
                 foreach (SearchResult searchResult in groupSearchResultCollection)
                 {
-                    var ouName = GetDomainLevelOuName(searchResult.Path, domain);
-                    if (!string.IsNullOrEmpty(ouName.Item1) || ouName.Item2.ToLower() != "people")
+                    var ouNames = GetDomainLevelOuName(searchResult.Path, domain);
+                    if (!string.IsNullOrEmpty(ouNames.Item1) || ouNames.Item2.ToLower() != "people")
                     {
                         string folderOwner = searchResult.Properties["ou"][0].ToString();
                         MAPIFolder theFolder = null;
-                        if (string.IsNullOrEmpty(ouName.Item1) || ouName.Item1.ToLower() == domain.ToLower())
+                        if (string.IsNullOrEmpty(ouNames.Item1) || ouNames.Item1.ToLower() == domain.ToLower())
                         {
-                            theFolder = GetReferenceToFolder(MainFolder, ouName.Item2);
-                            listOfFolders.Add(new Tuple<string, string, string, MAPIFolder>(domain, MainFolder, ouName.Item2, theFolder));
+                            theFolder = GetReferenceToFolder(MainFolder, ouNames.Item2);
+                            listOfFolders.Add(new Tuple<string, string, string, MAPIFolder>(domain, MainFolder, ouNames.Item2, theFolder));
                         }
                         else
                         {
-                            theFolder = GetReferenceToFolder(ouName.Item1, ouName.Item2);
-                            listOfFolders.Add(new Tuple<string, string, string, MAPIFolder>(domain, ouName.Item1, ouName.Item2, theFolder));
+                            theFolder = GetReferenceToFolder(ouNames.Item1, ouNames.Item2);
+                            listOfFolders.Add(new Tuple<string, string, string, MAPIFolder>(domain, ouNames.Item1, ouNames.Item2, theFolder));
                         }
 
                         var result = GetADUsers(searchResult.Path, admin, password, domain, folderOwner, theFolder, true, false);
@@ -1440,12 +1440,12 @@ namespace TorroVio
             return true;
         }
 
-        public static bool IsUserAuthenticatedAgaintsLDAP(string ldapIP, int ldapPort, string ldapDnString, string userTobeAuthenticated, string ldapAdminPassword)
+        public static bool IsUserAuthenticatedAgaintsLDAP(string ldapIP, int ldapPort, string ldapDnString, string userTobeAuthenticated, string userPassword)
         {
             try
             {
                 bool isValid = false;
-                if (string.IsNullOrEmpty(ldapAdminPassword))
+                if (string.IsNullOrEmpty(userPassword))
                 {
                     return false;
                 }
@@ -1459,7 +1459,7 @@ namespace TorroVio
                     try
                     {
                         ldap.AuthType = AuthType.Basic;
-                        ldap.Bind(new NetworkCredential(distinguishedName, ldapAdminPassword));
+                        ldap.Bind(new NetworkCredential(distinguishedName, userPassword));
                         isValid = true;
 
                     }
